@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using Robocode;
 using Robocode.Util;
-using Robocode.Internal;
 
 namespace WELTENO.Student
 {

@@ -2,7 +2,6 @@ using System;
 using System.Numerics;
 using Robocode;
 using Robocode.Util;
-using Robocode.Internal;
 
 namespace WELTENO.Student
 {
