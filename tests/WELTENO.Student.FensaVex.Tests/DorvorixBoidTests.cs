@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using Robocode;
+using Robocode.Util;
+using Xunit;
+
+namespace WELTENO.Student.Tests
+{
+    public class DorvorixBoidTests
+    {
+        private static DorvorixBoid Boid(int turns, StringWriter log, double energy = 100, int others = 1)
+        {
+            var boid = Host.Place<DorvorixBoid>("Boid", turns, energy, others);
+            boid.Out = log;
+            return boid;
+        }
+
+        private static string[] States(StringWriter log)
+        {
+            return log.ToString().Split('\n').Where(l => l.StartsWith("State: ")).Select(l => l.Trim().Substring(7)).ToArray();
+        }
+
+        // The boid backs 8 before the first scans, so two scans at turn 1 put Foe at (600, 292)
+        private static void ScanFoeTwice(DorvorixBoid boid)
+        {
+            boid.Schedule(1, Host.Scan("Foe", 90, 200));
+            boid.Schedule(1, Host.Scan("Foe", 90, 200));
+        }
+
+        [Fact]
+        public void BattleLoopAimsAtTheTargetFiresAndSteers()
+        {
+            var log = new StringWriter();
+            var boid = Boid(30, log);
+            ScanFoeTwice(boid);
+            boid.RunRound();
+
+            double aim = boid.GunHeading + boid.GunTurnRemaining;
+            double expected = Utils.NormalAbsoluteAngle(Math.Atan2(600 - boid.X, 292 - boid.Y)) * 180 / Math.PI;
+            Assert.InRange(Utils.NormalRelativeAngleDegrees(aim - expected), -3, 3);
+            Assert.Equal(3, boid.Shots.First());
+            Assert.NotEqual(300, boid.Y);
+            Assert.All(States(log), s => Assert.Equal("HealthyState", s));
+        }
+
+        [Fact]
+        public void StatesFollowEnergyAndFiring()
+        {
+            var woundedLog = new StringWriter();
+            var wounded = Boid(6, woundedLog, energy: 20);
+            wounded.Schedule(3, new EnergyChange(30.5));
+            wounded.RunRound();
+            Assert.Equal(new[] { "WoundedState", "WoundedState", "WoundedState", "HealthyState" }, States(woundedLog).Take(4));
+
+            var lonelyLog = new StringWriter();
+            var lonely = Boid(60, lonelyLog);
+            lonely.Schedule(42, Host.Scan("Foe", 90, 200));
+            lonely.Schedule(42, Host.Scan("Foe", 90, 200));
+            lonely.RunRound();
+            string[] states = States(lonelyLog);
+            Assert.Equal("HealthyState", states[40]);
+            Assert.Equal("LonelyState", states[41]);
+            Assert.NotEmpty(lonely.Shots);
+            Assert.Equal("HealthyState", states.Last());
+        }
+
+        [Fact]
+        public void ScanningTurnsTheRadarTowardsTheEnemyScannedLongestAgo()
+        {
+            var boid = Boid(3, new StringWriter(), others: 2);
+            boid.Schedule(1, Host.Scan("Old", -45, 200));
+            boid.Schedule(2, Host.Scan("New", 135, 200));
+            boid.RunRound();
+
+            // right 45 a turn until the turn-2 scan, then left towards Old
+            Assert.Equal(45, boid.RadarHeadingRadians * 180 / Math.PI, 6);
+        }
+
+        [Fact]
+        public void RobotDeathDropsTheTarget()
+        {
+            var boid = Boid(30, new StringWriter());
+            ScanFoeTwice(boid);
+            boid.Schedule(2, new RobotDeathEvent("Foe"));
+            boid.RunRound();
+
+            Assert.Empty(boid.Shots);
+        }
+    }
+}
