@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Robocode;
 using Robocode.Util;
 using WELTENO.Student.States;
