@@ -25,7 +25,7 @@ foreach (TeamRobot robot in team)
     robot.Out = TextWriter.Null;
 
     // Scans worked out from the positions set above, each handed twice in turn 1 before any robot
-    // has turned or moved: the Dorvorix boid aims only at a robot it has scanned twice
+    // has turned or moved: the Dorvorix boid fires only at a robot it has scanned twice
     foreach (TeamRobot other in team.Append(foe).Where(r => r != robot))
     {
         double dx = other.X - robot.X, dy = other.Y - robot.Y;
