@@ -37,7 +37,7 @@ namespace WELTENO.Student.Tests
             boid.RunRound();
 
             double aim = boid.GunHeading + boid.GunTurnRemaining;
-            double expected = Utils.NormalAbsoluteAngle(Math.Atan2(600 - boid.X, 292 - boid.Y)) * 180 / Math.PI;
+            double expected = MathStuff.RadiansToDegrees(Utils.NormalAbsoluteAngle(Math.Atan2(600 - boid.X, 292 - boid.Y)));
             Assert.InRange(Utils.NormalRelativeAngleDegrees(aim - expected), -3, 3);
             Assert.Equal(3, boid.Shots.First());
             Assert.NotEqual(300, boid.Y);
@@ -74,7 +74,7 @@ namespace WELTENO.Student.Tests
             boid.RunRound();
 
             // right 45 a turn until the turn-2 scan, then left towards Old
-            Assert.Equal(45, boid.RadarHeadingRadians * 180 / Math.PI, 6);
+            Assert.Equal(45, MathStuff.RadiansToDegrees(boid.RadarHeadingRadians), 6);
         }
 
         [Fact]
