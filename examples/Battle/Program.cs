@@ -24,14 +24,12 @@ foreach (TeamRobot robot in team)
     robot.Others = 3;
     robot.Out = TextWriter.Null;
 
-    // Scans worked out from the positions set above, each handed twice in turn 1 before any robot
-    // has turned or moved: the Dorvorix boid fires only at a robot it has scanned twice
+    // Scans worked out from the positions set above, handed in turn 1 before any robot has turned or moved
     foreach (TeamRobot other in team.Append(foe).Where(r => r != robot))
     {
         double dx = other.X - robot.X, dy = other.Y - robot.Y;
         double bearing = Utils.NormalRelativeAngle(Math.Atan2(dx, dy) - robot.HeadingRadians);
-        for (int i = 0; i < 2; i++)
-            robot.Schedule(1, new ScannedRobotEvent(other.Name, other.Energy, bearing, Math.Sqrt(dx * dx + dy * dy), other.HeadingRadians, 0));
+        robot.Schedule(1, new ScannedRobotEvent(other.Name, other.Energy, bearing, Math.Sqrt(dx * dx + dy * dy), other.HeadingRadians, 0));
     }
 }
 

@@ -414,7 +414,7 @@ namespace WELTENO.Student
 
             // Escape sum is at least 36 which gives us at least a 0% chance.
             // 36 * 2 - 36 = 36 which gives us a 100% chance.
-            double distProb = effEscapeAngle * 2 - 36;
+            double distProb = Math.Max(36, effEscapeAngle) * 2 - 36;
 
             // Limit distince probability contribution to [0, 100]
             double distProbLimit = Math.Min(100, 36 / distProb * 100);

@@ -21,10 +21,9 @@ namespace WELTENO.Student.Tests
             return log.ToString().Split('\n').Where(l => l.StartsWith("State: ")).Select(l => l.Trim().Substring(7)).ToArray();
         }
 
-        // The boid backs 8 before the first scans, so two scans at turn 1 put Foe at (600, 292)
-        private static void ScanFoeTwice(DorvorixBoid boid)
+        // The boid backs 8 before its first scan, so a scan at turn 1 puts Foe at (600, 292)
+        private static void ScanFoe(DorvorixBoid boid)
         {
-            boid.Schedule(1, Host.Scan("Foe", 90, 200));
             boid.Schedule(1, Host.Scan("Foe", 90, 200));
         }
 
@@ -33,7 +32,7 @@ namespace WELTENO.Student.Tests
         {
             var log = new StringWriter();
             var boid = Boid(30, log);
-            ScanFoeTwice(boid);
+            ScanFoe(boid);
             boid.RunRound();
 
             double aim = boid.GunHeading + boid.GunTurnRemaining;
@@ -55,7 +54,6 @@ namespace WELTENO.Student.Tests
 
             var lonelyLog = new StringWriter();
             var lonely = Boid(60, lonelyLog);
-            lonely.Schedule(42, Host.Scan("Foe", 90, 200));
             lonely.Schedule(42, Host.Scan("Foe", 90, 200));
             lonely.RunRound();
             string[] states = States(lonelyLog);
@@ -81,7 +79,7 @@ namespace WELTENO.Student.Tests
         public void RobotDeathDropsTheTarget()
         {
             var boid = Boid(30, new StringWriter());
-            ScanFoeTwice(boid);
+            ScanFoe(boid);
             boid.Schedule(2, new RobotDeathEvent("Foe"));
             boid.RunRound();
 
