@@ -398,7 +398,7 @@ namespace WELTENO.Student
             Vector2 relPos = ProjectedPositions[target];
             SlidingBuffer<RobotScan> robotScans = RobotScans[target];
 
-            double firingAngle = Utils.NormalRelativeAngleDegrees(Heading - Math.Atan2(X - relPos.X, Y - relPos.Y));
+            double firingAngle = Utils.NormalRelativeAngleDegrees(Heading - Utils.ToDegrees(Math.Atan2(X - relPos.X, Y - relPos.Y)));
             double estVelocity = Math.Abs(GetScanN(robotScans).Velocity);
 
             double absFiringAngle = Math.Abs(Math.Abs(firingAngle) - 90);

@@ -34,6 +34,6 @@ namespace Robocode.Util
 
         public static double ToRadians(double degrees) => degrees * Math.PI / 180;
 
-        internal static double ToDegrees(double radians) => radians * 180 / Math.PI;
+        public static double ToDegrees(double radians) => radians * 180 / Math.PI;
     }
 }
