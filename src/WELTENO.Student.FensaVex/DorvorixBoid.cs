@@ -234,7 +234,7 @@ namespace WELTENO.Student
             if (prevScan != null)
             {
                 double heading = scan.Heading;
-                double deltaHeading = heading - prevScan.Heading;
+                double deltaHeading = Utils.NormalRelativeAngle(heading - prevScan.Heading) / (scan.ScanTime - prevScan.ScanTime);
                 double velocity = scan.Velocity;
                 for (long i = scan.ScanTime; i < time; i++)
                 {
@@ -359,7 +359,7 @@ namespace WELTENO.Student
             if (prevScan != null)
             {
                 double heading = scan.Heading;
-                double deltaHeading = heading - prevScan.Heading;
+                double deltaHeading = Utils.NormalRelativeAngle(heading - prevScan.Heading) / (scan.ScanTime - prevScan.ScanTime);
                 double velocity = scan.Velocity;
                 do
                 {

@@ -41,6 +41,16 @@ namespace WELTENO.Student.Tests
             Assert.Equal(3, boid.Shots.First());
             Assert.NotEqual(300, boid.Y);
             Assert.All(States(log), s => Assert.Equal("HealthyState", s));
+
+            // Foe turned right 40 over the 10 turns between its scans: projected on at 4 a turn it curves
+            // right and the gun leads it; taken as 40 a turn it would circle close to where it was seen
+            var turning = Boid(11, new StringWriter());
+            turning.Schedule(1, Host.Scan("Foe", 90, 200, headingDegrees: 90, velocity: 8));
+            turning.Schedule(11, Host.Scan("Foe", 90, 200, headingDegrees: 130, velocity: 8));
+            turning.RunRound();
+            double lead = Utils.NormalRelativeAngleDegrees(turning.GunHeading + turning.GunTurnRemaining - turning.Heading - 90);
+            Assert.InRange(lead, 15, 60);
+
         }
 
         [Fact]

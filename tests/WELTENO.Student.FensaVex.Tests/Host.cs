@@ -13,9 +13,9 @@ namespace WELTENO.Student.Tests
             return new T { Name = name, X = 400, Y = 300, Energy = energy, Turns = turns, Others = others, Out = TextWriter.Null };
         }
 
-        public static ScannedRobotEvent Scan(string name, double bearingDegrees, double distance, double energy = 100)
+        public static ScannedRobotEvent Scan(string name, double bearingDegrees, double distance, double energy = 100, double headingDegrees = 0, double velocity = 0)
         {
-            return new ScannedRobotEvent(name, energy, Utils.ToRadians(bearingDegrees), distance, 0, 0);
+            return new ScannedRobotEvent(name, energy, Utils.ToRadians(bearingDegrees), distance, Utils.ToRadians(headingDegrees), velocity);
         }
     }
 
