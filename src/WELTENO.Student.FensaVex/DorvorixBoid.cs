@@ -655,7 +655,7 @@ namespace WELTENO.Student
             {
                 if (Velocity != 0)
                 {
-                    SetTurnLeftRadians(offset);
+                    SetTurnRightRadians(Utils.NormalRelativeAngle(offset + Math.PI));
                     SetBack(Double.PositiveInfinity);
                 }
                 else

@@ -51,6 +51,11 @@ namespace WELTENO.Student.Tests
             double lead = Utils.NormalRelativeAngleDegrees(turning.GunHeading + turning.GunTurnRemaining - turning.Heading - 90);
             Assert.InRange(lead, 15, 60);
 
+            // Nothing scanned: momentum alone keeps it backing straight down the field
+            var alone = Boid(12, new StringWriter(), others: 0);
+            alone.RunRound();
+            Assert.Equal(0, alone.Heading);
+            Assert.Equal(400, alone.X, 6);
         }
 
         [Fact]
