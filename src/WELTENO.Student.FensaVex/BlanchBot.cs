@@ -384,11 +384,11 @@ namespace WELTENO.Student
 
 			double relativeTurn = Utils.NormalRelativeAngle(testAngle - HeadingRadians);
 
-			int facingFwd = Math.Abs(relativeTurn) > Math.PI / 2 ? 1 : -1;
+			int facingFwd = Math.Abs(relativeTurn) > Math.PI / 2 ? -1 : 1;
 
 			if (relativeTurn != 0)
 			{
-				SetTurnRightRadians(facingFwd * relativeTurn);
+				SetTurnRightRadians(Math.Atan(Math.Tan(relativeTurn)));
 			}
 
 			if (ahead != 0)

@@ -69,7 +69,8 @@ namespace WELTENO.Student.Tests
             fired.RunRound();
             hit.RunRound();
 
-            Assert.NotEqual(0, fired.Heading);
+            // Foe dead ahead: it turns right, the short way to 60 off Foe's bearing
+            Assert.InRange(fired.Heading, 1, 60);
             Assert.NotEqual(300, fired.Y, 6);
             Assert.Single(fired.Shots);
             Assert.NotEqual(0, fired.GunTurnRemaining);
@@ -137,7 +138,7 @@ namespace WELTENO.Student.Tests
             commando.RunRound();
             Assert.NotEqual(200, commando.randomDistance);
 
-            var coward = Host.Place<BlanchBot>("Coward", 35, energy: 5);
+            var coward = Host.Place<BlanchBot>("Coward", 40, energy: 5);
             coward.Schedule(1, Host.Scan("Foe", 90, 200));
             coward.Schedule(30, new HitByBulletEvent(Utils.ToRadians(-90)));
             coward.RunRound();
