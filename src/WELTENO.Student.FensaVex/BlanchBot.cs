@@ -177,7 +177,7 @@ namespace WELTENO.Student
 
 			double walkDist = 20;
 
-			double heading = MathStuff.RadiansToDegrees(Vector2.GetAbsBearing(this.Position, targetPosition));
+			double heading = Vector2.GetAbsBearing(this.Position, targetPosition);
 			int n = TurnDegrees(heading);
 
             this.SetAhead(walkDist * n);
@@ -188,7 +188,7 @@ namespace WELTENO.Student
             // turn robot to angle 
 
 			int d;
-			double relative = MathStuff.NormalizeBearing(this.Heading - angle);
+			double relative = Utils.NormalRelativeAngleDegrees(this.Heading - angle);
 
 			if (relative > 90)
 			{
@@ -198,7 +198,7 @@ namespace WELTENO.Student
 			else if (relative < -90)
 			{
 				relative += 180;
-				d = 1;
+				d = -1;
 			}
 			else
 			{
