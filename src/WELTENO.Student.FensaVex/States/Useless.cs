@@ -108,7 +108,7 @@ namespace WELTENO.Student.States
 
 
             foreach (var force in activeForces)
-                nextPos = force.Force(MyRobot.Position, MyRobot.Position);
+                nextPos = force.Force(force, nextPos);
 
             preventWall(ref nextPos);
 
