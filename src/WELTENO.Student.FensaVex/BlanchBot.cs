@@ -125,12 +125,11 @@ namespace WELTENO.Student
             {
                 case Enemy message:
                 {
-                    Enemy m = (Enemy)e.Message;
-                    if (!m.Name.Equals(Name))
+                    if (!message.Name.Equals(Name))
                     {
-                        Enemies[m.Name] = m;
+                        Enemies[message.Name] = message;
 
-                        State.OnEnemyMessage(m);
+                        State.OnEnemyMessage(message);
                     }
 
                     break;
