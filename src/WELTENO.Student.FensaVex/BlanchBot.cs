@@ -237,7 +237,7 @@ namespace WELTENO.Student
 
 			this.Out.WriteLine("Searching: ");
 
-			Enemy W = null;
+			Enemy closestEnemy = null;
 			double minDist = 1000;
 
 			foreach (KeyValuePair<string, Enemy> e in Enemies.ToList())
@@ -250,12 +250,12 @@ namespace WELTENO.Student
 					if (dist < minDist)
 					{
 						minDist = dist;
-						W = e.Value;
+						closestEnemy = e.Value;
 					}
 				}
 			}
 
-			return W;
+			return closestEnemy;
 		}
 
 		internal double GetFirePower(Enemy closestEnemy)
@@ -374,9 +374,9 @@ namespace WELTENO.Student
 			double wallDist = 100;
 			double testAngle = desiredAngle; // can go this way
 
-			var WallLoop = new Rectangle(18, 18, (int)BattleFieldWidth - 36, (int)BattleFieldHeight - 36);
+			var playableArea = new Rectangle(18, 18, (int)BattleFieldWidth - 36, (int)BattleFieldHeight - 36);
 
-			while (!WallLoop.Contains((int)(X + Math.Sin(testAngle) * wallDist), (int)(Y + Math.Cos(testAngle) * wallDist)))
+			while (!playableArea.Contains((int)(X + Math.Sin(testAngle) * wallDist), (int)(Y + Math.Cos(testAngle) * wallDist)))
 			{
 				testAngle += 0.1;
 			}
