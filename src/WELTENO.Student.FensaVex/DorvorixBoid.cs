@@ -456,7 +456,7 @@ namespace WELTENO.Student
         #region Movement functions
         Vector2 SeperationMove()
         {
-            var scan = new Vector2()
+            var move = new Vector2()
             {
                 X = 0,
                 Y = 0
@@ -486,15 +486,15 @@ namespace WELTENO.Student
                 robotAvoidence.X += Math.Sin(angleToEnemy) * magnitude;
                 robotAvoidence.Y += Math.Cos(angleToEnemy) * magnitude;
             }
-            scan.X += robotAvoidence.X * 100000;
-            scan.Y += robotAvoidence.Y * 100000;
+            move.X += robotAvoidence.X * 100000;
+            move.Y += robotAvoidence.Y * 100000;
 
-            return scan;
+            return move;
         }
 
         Vector2 MomentumMove()
         {
-            var scan = new Vector2()
+            var move = new Vector2()
             {
                 X = 0,
                 Y = 0
@@ -502,10 +502,10 @@ namespace WELTENO.Student
 
             double velocity = Velocity;
             double heading = HeadingRadians;
-            scan.X += Math.Sin(heading) * velocity;
-            scan.Y += Math.Cos(heading) * velocity;
+            move.X += Math.Sin(heading) * velocity;
+            move.Y += Math.Cos(heading) * velocity;
 
-            return scan;
+            return move;
         }
 
         long lastJitterTime = 0;
@@ -517,7 +517,7 @@ namespace WELTENO.Student
         Random rnd = new Random();
         Vector2 RandomMove()
         {
-            var scan = new Vector2()
+            var move = new Vector2()
             {
                 X = 0,
                 Y = 0
@@ -533,10 +533,10 @@ namespace WELTENO.Student
                     Y = rnd.NextDouble() * 5,
                 };
             }
-            scan.X += JitterVec.X;
-            scan.Y += JitterVec.Y;
+            move.X += JitterVec.X;
+            move.Y += JitterVec.Y;
 
-            return scan;
+            return move;
         }
 
         // Closing distince or patroling scanning vibes (Gather ourselves)
@@ -573,7 +573,7 @@ namespace WELTENO.Student
         Vector2 PerpendicularMove()
         {
             // Start at the origin (heading north)
-            var scan = new Vector2()
+            var move = new Vector2()
             {
                 X = 0,
                 Y = 0
@@ -605,10 +605,10 @@ namespace WELTENO.Student
                 double angle = Utils.NormalAbsoluteAngle(Math.Atan2(X - perpEnemy.X, Y - perpEnemy.Y) + Math.PI / 2);
                 perpVec = HeadingToVector(angle, mag);
             }
-            scan.X += perpVec.X * 250;
-            scan.Y += perpVec.Y * 250;
+            move.X += perpVec.X * 250;
+            move.Y += perpVec.Y * 250;
 
-            return scan;
+            return move;
         }
 
         double SmoothedHeading(double heading)
