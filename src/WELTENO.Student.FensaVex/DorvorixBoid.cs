@@ -116,7 +116,7 @@ namespace WELTENO.Student
             return Math.Sqrt((pointA.X - pointB.X) * (pointA.X - pointB.X) + (pointA.Y - pointB.Y) * (pointA.Y - pointB.Y));
         }
 
-        RobotScan GetScanN(System.Collections.Generic.IEnumerable<RobotScan> scans, int n = 0)
+        RobotScan GetScanN(IEnumerable<RobotScan> scans, int n = 0)
         {
             return scans
                 .OrderByDescending((x) => x.ScanTime)
@@ -224,7 +224,7 @@ namespace WELTENO.Student
         }
 
         // Doesn't check for wall smoothing
-        Vector2 EstimateLocation(System.Collections.Generic.IEnumerable<RobotScan> scans, long time)
+        Vector2 EstimateLocation(IEnumerable<RobotScan> scans, long time)
         {
             RobotScan scan = GetScanN(scans);
             RobotScan prevScan = GetScanN(scans, 1);
