@@ -364,7 +364,7 @@ namespace WELTENO.Student
                 do
                 {
                     AdvanceEst(est, ref heading, velocity, deltaHeading);
-                    predTravelDist = (20 - 3 * power) * dT;
+                    predTravelDist = Rules.GetBulletSpeed(power) * dT;
                     deltaDist = Distance(est, new Vector2()
                     {
                         X = X,
