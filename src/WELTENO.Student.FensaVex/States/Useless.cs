@@ -70,10 +70,10 @@ namespace WELTENO.Student.States
             // SHOT FORCES
             if (ShotForces.Count > 0)
             {
-                foreach (ForceVector2 bFV in ShotForces)
+                foreach (ForceVector2 shotForce in ShotForces)
                 {
-                    forces.Add(bFV);
-                    bFV.AffectTurn--;
+                    forces.Add(shotForce);
+                    shotForce.AffectTurn--;
                 }
 
                 ShotForces = ShotForces.FindAll(b => b.AffectTurn > 0);
