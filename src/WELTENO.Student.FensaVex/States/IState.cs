@@ -2,8 +2,6 @@ using Robocode;
 
 namespace WELTENO.Student.States
 {
-    using Robocode;
-
     public interface IState
     {
         BlanchBot MyRobot { get; set; }
